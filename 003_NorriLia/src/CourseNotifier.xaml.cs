@@ -1,0 +1,87 @@
+namespace NorriLia {
+
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Input;
+
+    using NorriLia.Poco;
+
+    /// <summary>
+    /// Interaction logic for CourseNotifier.xaml
+    /// </summary>
+    public partial class CourseNotifier: Window {
+        
+        private static CourseNotifier inst = null;
+        private List<int> lastNotifiedList;
+        private static List<Booking> _Bookings;
+        private static System.Threading.Thread _Thread;
+
+        private CourseNotifier() {
+            InitializeComponent();
+        }
+
+        internal static List<Booking> Bookings {
+            get { return _Bookings; }
+        }
+
+        public static System.Threading.Thread Thread {
+            get { return CourseNotifier._Thread; }
+            set { CourseNotifier._Thread = value; }
+        }
+
+        /// <summary>
+        /// Reuses one window while it stays open. ItemsSource and Show run later through the
+        /// window's dispatcher.
+        /// </summary>
+        internal static void Show(List<Booking> bookings, List<int> lastNotifiedList) {
+            if (inst == null) {
+                inst = new CourseNotifier();
+            }
+            _Bookings = bookings;
+            // Keeps the caller's list itself, so the IDs added on close appear in that list.
+            inst.lastNotifiedList = lastNotifiedList;
+            inst.Dispatcher.BeginInvoke(
+                new System.Action(delegate() {
+                    inst.courses.ItemsSource = bookings; 
+                    CourseNotifier.inst.Show();
+                })
+            );
+        }
+
+        internal static void HideWindow() {
+            if (inst != null) {
+                // Records the shown bookings as notified before closing. Clearing inst afterwards
+                // makes the next Show create a new window, because a closed WPF window cannot be
+                // shown again.
+                inst.lastNotifiedList.AddRange(
+                    (inst.courses.ItemsSource as List<Booking>)
+                        .Select(i => i.Id)
+                );
+                inst.Close();
+                inst = null;
+            }
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e) {
+            var rect = SystemParameters.WorkArea;
+            // Uses the XAML size, 300×150: a work area ending at 1040 gives Top 890.
+            this.Left = rect.Right - this.Width;
+            this.Top = rect.Bottom - this.Height;
+            this.Height = courses.ActualHeight + 50;
+        }
+
+        private void TextBlock_MouseUp(object sender, MouseButtonEventArgs e) {
+            lastNotifiedList.AddRange(
+                (inst.courses.ItemsSource as List<Booking>)
+                    .Select(i => i.Id)
+            );
+            Close();
+            inst = null;
+        }
+
+        private void courses_SizeChanged(object sender, SizeChangedEventArgs e) {
+            this.Height = courses.ActualHeight + 50;
+        }
+    }
+}

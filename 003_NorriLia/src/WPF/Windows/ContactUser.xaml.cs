@@ -1,0 +1,83 @@
+using NorriLia.Net;
+using NorriLia.Net.Api;
+using RestSharp;
+using System.Windows;
+
+namespace NorriLia.WPF.Windows
+{
+    /// <summary>
+    /// Interaction logic for ContactUser.xaml
+    /// </summary>
+    public partial class ContactUser : Window
+    {
+        /// <summary>
+        /// Both callbacks below count completions in msgCounter; in refund mode the window closes
+        /// only after the message and the refund request have each succeeded, so the count must
+        /// reach exactly 2.
+        /// </summary>
+        private long targetUserId;
+        private bool isRefund = false;
+        private int msgCounter = 0;
+
+        public ContactUser(long targetUserId, bool isRefund = false)
+        {
+            InitializeComponent();
+            this.isRefund = isRefund;
+            this.targetUserId = targetUserId;
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        public string Message
+        {
+            get => txtMessage.Text;
+            set => txtMessage.Text = value;
+        }
+
+        private void btnSend_Click(object sender, RoutedEventArgs e)
+        {
+            pg.Visibility = Visibility.Visible;
+            var req = new PostMessage();
+            req.Message = txtMessage.Text;
+            req.TargetUserId = this.targetUserId;
+            // The callbacks run off the UI thread, so every touch of the window goes through
+            // Dispatcher.BeginInvoke.
+            ApiCommunicator.SendRequest(req, (req2) =>
+            {
+                msgCounter++;
+                // Without a refund only the message is sent, so its first success closes the
+                // window.
+                if ((isRefund && msgCounter == 2) || (!isRefund))
+                    this.Dispatcher.BeginInvoke(new System.Action(() =>
+                    {
+                        Close();
+                    }));
+            }, (err) =>
+            {
+                // A failed message hides the progress bar and keeps the window open for another
+                // attempt.
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    pg.Visibility = Visibility.Hidden;
+                    MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
+                }));
+            });
+            if (isRefund)
+            {
+                // TeacherId is an int, so the long id is cast down.
+                ApiCommunicator.SendRequest(new PostRefundRequest { TeacherId = (int)targetUserId }, (req) =>
+                {
+                    msgCounter++;
+                    if (msgCounter == 2)
+                        this.Dispatcher.BeginInvoke(new System.Action(() =>
+                        {
+                            Close();
+                        }));
+                }, null);
+            }
+        }
+    }
+}
