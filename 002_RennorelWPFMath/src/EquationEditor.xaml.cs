@@ -178,6 +178,9 @@ namespace Rennorel.WPF.Math
             CursorPosition.Glyph = -1;
             CursorPosition.Row = -1;
             AddRow();
+            // Caret blink, started once the editor is loaded.
+            timer.Interval = TimeSpan.FromMilliseconds(500);
+            timer.Tick += timer_Tick;
         }
         #endregion        
 
@@ -274,6 +277,7 @@ namespace Rennorel.WPF.Math
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            timer.Start();
         }
 
         private void UserControl_TextInput(object sender, TextCompositionEventArgs e)
@@ -290,7 +294,7 @@ namespace Rennorel.WPF.Math
             CursorPosition.Glyph += 1;
             rows[CursorPosition.Row].Glyphs.Insert(CursorPosition.Glyph - 1, newGlyph);
             (newGlyph.UIHolder as FrameworkElement).VerticalAlignment = VerticalAlignment.Center;
-            ((panRows.Children[CursorPosition.Row] as StackPanel).Children.Insert(CursorPosition.Glyph, newGlyph.UIHolder));
+            (panRows.Children[CursorPosition.Row] as StackPanel).Children.Insert(CursorPosition.Glyph, newGlyph.UIHolder);
             RefreshCursorControlPosition();
 
             // A glyph with sub-parts, such as a fraction, takes focus into its first part.
@@ -318,7 +322,7 @@ namespace Rennorel.WPF.Math
             GetTopEditor().CurrentFocusedPart.rows[GetTopEditor().CurrentFocusedPart.CursorPosition.Row].Glyphs.Insert(GetTopEditor().CurrentFocusedPart.CursorPosition.Glyph - 1, newGlyph);
             (newGlyph.UIHolder as FrameworkElement).VerticalAlignment = VerticalAlignment.Center;
 
-            ((GetTopEditor().CurrentFocusedPart.panRows.Children[GetTopEditor().CurrentFocusedPart.CursorPosition.Row] as StackPanel).Children.Insert(GetTopEditor().CurrentFocusedPart.CursorPosition.Glyph, newGlyph.UIHolder));
+            (GetTopEditor().CurrentFocusedPart.panRows.Children[GetTopEditor().CurrentFocusedPart.CursorPosition.Row] as StackPanel).Children.Insert(GetTopEditor().CurrentFocusedPart.CursorPosition.Glyph, newGlyph.UIHolder);
             GetTopEditor().CurrentFocusedPart.RefreshCursorControlPosition();
             if (newGlyph.HasSubGlyphs)
             {
@@ -593,7 +597,7 @@ namespace Rennorel.WPF.Math
                     CursorPosition.Glyph += 1;
                     rows[CursorPosition.Row].Glyphs.Insert(CursorPosition.Glyph - 1, newGlyph);
                     (newGlyph.UIHolder as FrameworkElement).VerticalAlignment = VerticalAlignment.Center;
-                    ((panRows.Children[CursorPosition.Row] as StackPanel).Children.Insert(CursorPosition.Glyph, newGlyph.UIHolder));
+                    (panRows.Children[CursorPosition.Row] as StackPanel).Children.Insert(CursorPosition.Glyph, newGlyph.UIHolder);
                     RefreshCursorControlPosition();
 
                 }

@@ -7,7 +7,7 @@ namespace Rennorel.WPF.Math.Glyphs
     /// <summary>
     /// Double integral sign with the same slot layout as the single integral.
     /// </summary>
-    [GlyphMarker('∬', "sum")]
+    [GlyphMarker('∬', "ditgrl")]
     internal class DoubleIntegralGlyph : Glyph
     {
         internal DoubleIntegralGlyph(EquationEditor parent)

@@ -7,7 +7,7 @@ namespace Rennorel.WPF.Math.Glyphs
     /// <summary>
     /// Triple integral sign with the same slot layout as the single integral.
     /// </summary>
-    [GlyphMarker('∭', "sum")]
+    [GlyphMarker('∭', "titgrl")]
     internal class TripleIntegralGlyph : Glyph
     {
         internal TripleIntegralGlyph(EquationEditor parent)
