@@ -246,6 +246,7 @@ namespace NorriLia.App
         /// <param name="courseTeacherUsername">Логин учителя, преподающего курс</param>
         public static void SearchForCourse(string courseId, string courseTeacherUsername)
         {
+            searchedCourseId = courseId;
             skype.Application[ApplicationInvitationChannel].Connect(courseTeacherUsername);
             System.Threading.Thread.Sleep(400);
             skype.Application[ApplicationInvitationChannel].SendDatagram(MessagesPool.ConstructMessage(new HasAnybodySeenMyCourse()
@@ -253,6 +254,11 @@ namespace NorriLia.App
                 CourseId = courseId,
             }));
         }
+
+        /// <summary>
+        /// Курс последнего поиска: приглашение с этим курсом отвечает на поиск.
+        /// </summary>
+        static string searchedCourseId;
 
         public static string MyUserHandle
         {
@@ -425,7 +431,10 @@ namespace NorriLia.App
 
             if (pApp.Name == ApplicationInvitationChannel && messages.Count > 0 && messages[0] is Invitation && ((messages[0] as Invitation).TargetUser == MyUserHandle))
             {
-                OnInvitationReceived((messages[0] as Invitation));
+                if ((messages[0] as Invitation).CourseId == searchedCourseId)
+                    OnCourseFound((messages[0] as Invitation).SessionName);
+                else
+                    OnInvitationReceived((messages[0] as Invitation));
             }
             else
                 if (pApp.Name == ApplicationInvitationChannel && messages.Count > 0 && messages[0] is InvitationAccepted)
@@ -690,7 +699,7 @@ namespace NorriLia.App
             }
         }
 
-        public static bool IsAttached { get; private set; }
+        public static bool IsAttached { get { return isAttached; } }
 
         /// <summary>
         /// Отправляет файл частями по 5000 байт
