@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using NorriLia.Poco;
+
+namespace NorriLia.Net.Api
+{
+	public class GetMyBookings
+	{
+		public List<Booking> Response { get; set; }
+	}
+}
