@@ -1,10 +1,13 @@
 namespace NorriLia {
 
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
     using System.Windows.Input;
 
+    using NorriLia.Net;
+    using NorriLia.Net.Api;
     using NorriLia.Poco;
 
     /// <summary>
@@ -28,6 +31,37 @@ namespace NorriLia {
         public static System.Threading.Thread Thread {
             get { return CourseNotifier._Thread; }
             set { CourseNotifier._Thread = value; }
+        }
+
+        /// <summary>
+        /// Starts the background thread that polls my bookings every minute while someone is signed
+        /// in and shows those starting within 15 minutes that were not shown yet.
+        /// </summary>
+        public static void StartThread() {
+            var lastNotifiedList = new List<int>();
+            Thread = new System.Threading.Thread(delegate() {
+                while (true) {
+                    if (!string.IsNullOrEmpty(ApiCommunicator.Username)) {
+                        ApiCommunicator.SendRequest(new GetMyBookings(), delegate(GetMyBookings i) {
+                            // The window and lastNotifiedList belong to the UI thread.
+                            Application.Current.Dispatcher.BeginInvoke(new Action(delegate() {
+                                var now = DateTime.Now;
+                                var soon = i.Response
+                                    .Where(y => y.Start >= now && y.Start <= now.AddMinutes(15))
+                                    .Distinct(new BookingStartComparer())
+                                    .Where(y => !lastNotifiedList.Contains(y.Id))
+                                    .ToList();
+                                if (soon.Count > 0) {
+                                    Show(soon, lastNotifiedList);
+                                }
+                            }));
+                        });
+                    }
+                    System.Threading.Thread.Sleep(60000);
+                }
+            });
+            Thread.IsBackground = true;
+            Thread.Start();
         }
 
         /// <summary>

@@ -25,6 +25,7 @@ namespace NorriLia.Commands
             // The selector is redrawn so its handles follow the changed points.
             tool.HideSelector();
             tool.ShowSelector();
+            SendGeometry();
         }
         public override void Redo()
         {
@@ -33,6 +34,19 @@ namespace NorriLia.Commands
             tool.Segments[segmentId].Point3 = this.newPoints[2];
             tool.HideSelector();
             tool.ShowSelector();
+            SendGeometry();
+        }
+        /// <summary>
+        /// Partners replace their copy of the shape's geometry, as after the drag itself.
+        /// </summary>
+        private void SendGeometry()
+        {
+            NorriLia.Tools.PointShape shape = tool;
+            shape.BoardParent.SkypeSession.SendMessage(new NorriLia.App.Protocol.SyncGeometry()
+            {
+                ToolName = shape.ToolName,
+                GeometryString = System.PathGeometryExts.ToStringEx((System.Windows.Media.PathGeometry)shape.ContainedGeometry)
+            });
         }
         public FreehandPointChangeCommand(NorriLia.Tools.FreehandLine tool, System.Collections.Generic.List<Point> oldPoints, System.Collections.Generic.List<Point> newPoints, int segmentId)
             : base()

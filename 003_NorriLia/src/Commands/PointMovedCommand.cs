@@ -48,6 +48,7 @@ namespace NorriLia.Commands
             // Hiding and then showing the selector redraws its handles at the changed point.
             this.tool.HideSelector();
             this.tool.ShowSelector();
+            SendGeometry();
         }
         public override void Redo()
         {
@@ -61,6 +62,19 @@ namespace NorriLia.Commands
             }
             this.tool.HideSelector();
             this.tool.ShowSelector();
+            SendGeometry();
+        }
+        /// <summary>
+        /// Partners replace their copy of the shape's geometry, as after the drag itself.
+        /// </summary>
+        private void SendGeometry()
+        {
+            NorriLia.Tools.PointShape shape = (NorriLia.Tools.PointShape)this.tool;
+            shape.BoardParent.SkypeSession.SendMessage(new NorriLia.App.Protocol.SyncGeometry()
+            {
+                ToolName = shape.ToolName,
+                GeometryString = System.PathGeometryExts.ToStringEx((PathGeometry)shape.ContainedGeometry)
+            });
         }
         public PointMovedCommand(NorriLia.Tools.ITool tool, object pathFigureOrLineSegment, System.Windows.Point oldPoint, System.Windows.Point newPoint)
             : base()

@@ -15,8 +15,8 @@ namespace NorriLia.Drawing
         {
             types = new Dictionary<StrokeType, double[]>();
             types.Add(StrokeType.Solid, new double[] { });
-            types.Add(StrokeType.Dot, new double[] { 1 });
-            types.Add(StrokeType.Dash, new double[] { 2, 1 });
+            types.Add(StrokeType.Dotted, new double[] { 1 });
+            types.Add(StrokeType.Dashed, new double[] { 2, 1 });
             types.Add(StrokeType.DashDot, new double[] { 2, 1, 1, 1 });
             types.Add(StrokeType.DashDotDot, new double[] { 2, 1, 1, 1, 1, 1});
         }

@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using NorriLia.Drawing;
 using NorriLia.Drawing.IO;
-using NorriLia.Drawing.Base;
 using System.Xml.Linq;
-using NorriLia.ShapeDetection;
 using System.Globalization;
 
 namespace NorriLia.Tools

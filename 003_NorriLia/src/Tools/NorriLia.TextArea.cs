@@ -5,11 +5,12 @@ using NorriLia.WPF.UI;
 using System.Windows;
 using System.Windows.Media;
 using NorriLia.Commands;
+using System.Xml.Linq;
 
 namespace NorriLia.Tools
 {
     [Tool(Tool.TextArea)]
-    public partial class TextArea : ToolBase, ITextTool
+    public partial class TextArea : ToolBase, ITextTool, IVersionedLoadSave
     {
         /// <summary>
         /// Text as it was when editing began, used as the undo value.
@@ -83,6 +84,26 @@ namespace NorriLia.Tools
         {
             get { return editor.Text; }
             set { editor.Text = value; }
+        }
+
+        /// <summary>
+        /// Each keystroke is sent to the session as it happens, as the other text tools do.
+        /// </summary>
+        private void editor_TextChanging(string text)
+        {
+            BoardParent.SkypeSession.SendMessage(new App.Protocol.ObjectTextChanging() { Name = ToolName, Text = text });
+        }
+
+        XElement IVersionedLoadSave._SaveV1()
+        {
+            XElement el = new XElement(Tool.TextArea.ToString());
+            this.SerializeStandardParams(el);
+            return el;
+        }
+
+        void IVersionedLoadSave._LoadV1(XElement element, Board parent)
+        {
+            this.DeserializeStandardParams(element);
         }
     }
 }

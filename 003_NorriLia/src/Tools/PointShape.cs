@@ -7,8 +7,6 @@ using System.Windows.Shapes;
 using NorriLia.Drawing;
 using NorriLia.Adorners;
 using System.Windows.Markup;
-using NorriLia.Helpers;
-using NorriLia.Bindings;
 using NorriLia.Commands;
 using System.Xml.Linq;
 using System.Windows.Input;

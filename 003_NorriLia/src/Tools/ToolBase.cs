@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using NorriLia.Adorners;
-using NorriLia.Helpers;
 using System.Xml.Linq;
 using System.Windows.Input;
 using NorriLia.App.Protocol;

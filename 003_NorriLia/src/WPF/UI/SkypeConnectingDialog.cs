@@ -109,6 +109,14 @@ namespace NorriLia.WPF.UI
                 {
                     try
                     {
+                        if (!App.SkypeConnector.CheckIfSkypeIsRunning())
+                        {
+                            this.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                ShowRunSkypeMode();
+                            }));
+                            return;
+                        }
                     }
                     catch (Exception x)
                     {
@@ -136,6 +144,7 @@ namespace NorriLia.WPF.UI
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            ShowConnectingMode();
         }
     }
 }

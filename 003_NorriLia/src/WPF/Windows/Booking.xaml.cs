@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using NorriLia.Net;
 using NorriLia.Net.Api;
 using NorriLia.WPF.UI;
+using CalendarMode = NorriLia.WPF.UI.CalendarMode;
 using RestSharp;
 using System.Diagnostics;
 using Rennorel.I18n;
@@ -171,7 +172,7 @@ namespace NorriLia.WPF.Windows
 
                     // Once the student has any booking in this course, the trial choice is locked,
                     // because the first booking has already fixed whether level 0 is used.
-                    if (calendar.Bookings.Where(y => y.CourseId == course.Id).Any())
+                    if (calendar.Bookings.Where(y => y.CourseId == course.Id && y.Users.Any(u => u.UserId == myUid)).Any())
                     {
                         cbIncludeTrial.IsEnabled = false;
                     }
@@ -425,7 +426,7 @@ namespace NorriLia.WPF.Windows
 				{
 					Credit = i.Credit;
 
-				    if (!calendar.Bookings.Where(y => y.CourseId == course.Id).Any())
+				    if (!calendar.Bookings.Where(y => y.CourseId == course.Id && y.Users.Any(u => u.UserId == myUid)).Any())
 				    {
 				        cbIncludeTrial.IsEnabled = true;
 				    }

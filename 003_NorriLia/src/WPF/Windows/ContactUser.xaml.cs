@@ -68,7 +68,7 @@ namespace NorriLia.WPF.Windows
             if (isRefund)
             {
                 // TeacherId is an int, so the long id is cast down.
-                ApiCommunicator.SendRequest(new PostRefundRequest { TeacherId = (int)targetUserId }, (req) =>
+                ApiCommunicator.SendRequest(new PostRefundRequest { TeacherId = (int)targetUserId }, (i) =>
                 {
                     msgCounter++;
                     if (msgCounter == 2)

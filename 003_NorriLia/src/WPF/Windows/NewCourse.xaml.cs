@@ -264,7 +264,7 @@ namespace NorriLia.WPF.Windows
             {
                 System.Windows.MessageBox.Show(Rennorel.I18n.T._("Length must be 15 or more."));
             }
-            else if (course.Type == "PAYPAL" && course.FullPrice <= 0)
+            else if (course.Type == "PAYPAL" && !(course.FullPrice > 0))
             {
                 System.Windows.MessageBox.Show(Rennorel.I18n.T._("Price must be 1 or more."));
             }

@@ -37,6 +37,7 @@ namespace NorriLia.WPF.Windows {
                   calendar.BlockedHours.Add(blocked);
                }
                myUid = i.Response.MyUid;
+               calendar.UpdateFreeHours();
                calendar.UpdateBookings();
             }));
          });
