@@ -216,8 +216,8 @@ namespace NorriLia
         }
 
         /// <summary>
-        /// Pastes new tools, with new names, on the sub-board shown; their pictures go to the
-        /// partners as for a picture chosen there.
+        /// Pastes new tools, with new names, on the sub-board shown; AddToolOnBoard sends their
+        /// pictures to the partners.
         /// </summary>
         void Paste(Board board)
         {
@@ -230,13 +230,6 @@ namespace NorriLia
                 tools.Add(tool);
             }
             board.UndoRedoService.Execute(new PasteCommand(tools));
-
-            // The tools are created on the other side before their pictures arrive.
-            board.SkypeSession.ForceSendMessagesPool();
-            foreach (Image image in tools.OfType<Image>().Where(i => i.GetImageFinalDestination() != null))
-            {
-                board.SkypeSession.SendFile(XmlLoadSaveWorker.GetPicturePath(image), new ImageSending() { ToolName = image.ToolName });
-            }
         }
 
         /// <summary>

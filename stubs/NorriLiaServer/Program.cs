@@ -4,8 +4,8 @@
 // Settings (command line, e.g. --Version=39, or environment): Version, the number vrs.php?chck
 // answers (38 by default); UpdateFile, the path of the file vrs.php serves as the update.
 // Calls go as ApiCommunicator sends them: api/<name> with the HTTP method of the request class's
-// first word; everything but sign-up needs HTTP basic auth; a refusal is a non-2xx status whose
-// body is the error word the program looks for.
+// first word; everything but sign-up (and its form's lists) needs HTTP basic auth; a refusal is
+// a non-2xx status whose body is the error word the program looks for.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +49,10 @@ namespace NorriLiaServer
 				try
 				{
 					var request = context.Request;
-					if (request.Path.StartsWithSegments("/api") && !(HttpMethods.IsPost(request.Method) && request.Path == "/api/User"))
+					// The sign-up form lists languages and countries before there is an account.
+					var signUp = HttpMethods.IsPost(request.Method) && request.Path == "/api/User"
+						|| HttpMethods.IsGet(request.Method) && (request.Path == "/api/Languages" || request.Path == "/api/Countries");
+					if (request.Path.StartsWithSegments("/api") && !signUp)
 					{
 						var me = Store.SignIn(request.Headers.Authorization);
 						if (me == null)

@@ -22,9 +22,12 @@ namespace NorriLia.Commands
             tool.Segments[segmentId].Point1 = this.oldPoints[0];
             tool.Segments[segmentId].Point2 = this.oldPoints[1];
             tool.Segments[segmentId].Point3 = this.oldPoints[2];
-            // The selector is redrawn so its handles follow the changed points.
-            tool.HideSelector();
-            tool.ShowSelector();
+            // The selector of a selected tool is redrawn so its handles follow the changed points.
+            if (tool.BoardParent.SelectedTools.Contains(tool))
+            {
+                tool.HideSelector();
+                tool.ShowSelector();
+            }
             SendGeometry();
         }
         public override void Redo()
@@ -32,8 +35,11 @@ namespace NorriLia.Commands
             tool.Segments[segmentId].Point1 = this.newPoints[0];
             tool.Segments[segmentId].Point2 = this.newPoints[1];
             tool.Segments[segmentId].Point3 = this.newPoints[2];
-            tool.HideSelector();
-            tool.ShowSelector();
+            if (tool.BoardParent.SelectedTools.Contains(tool))
+            {
+                tool.HideSelector();
+                tool.ShowSelector();
+            }
             SendGeometry();
         }
         /// <summary>

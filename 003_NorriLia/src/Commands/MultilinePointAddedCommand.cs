@@ -17,8 +17,11 @@ namespace NorriLia.Commands
         public override void Undo()
         {
             this.tool.RemoveLastPoint();
-            tool.HideSelector();
-            tool.ShowSelector();
+            if (tool.BoardParent.SelectedTools.Contains(tool))
+            {
+                tool.HideSelector();
+                tool.ShowSelector();
+            }
             // Removal sends no coordinates because the others drop their own last vertex too.
             tool.BoardParent.SkypeSession.SendMessage(new MultiLinePointOperation()
             {
@@ -29,8 +32,11 @@ namespace NorriLia.Commands
         public override void Redo()
         {
             this.tool.AddLastPoint(p);
-            tool.HideSelector();
-            tool.ShowSelector();
+            if (tool.BoardParent.SelectedTools.Contains(tool))
+            {
+                tool.HideSelector();
+                tool.ShowSelector();
+            }
             tool.BoardParent.SkypeSession.SendMessage(new MultiLinePointOperation()
             {
                 ToolName = this.tool.ToolName,

@@ -45,9 +45,13 @@ namespace NorriLia.Commands
             {
                 this.PathFigure.StartPoint = this.oldPoint;
             }
-            // Hiding and then showing the selector redraws its handles at the changed point.
-            this.tool.HideSelector();
-            this.tool.ShowSelector();
+            // Hiding and then showing the selector redraws its handles at the changed point; an
+            // unselected tool (or one a partner removed) has none to redraw.
+            if (this.tool.BoardParent.SelectedTools.Contains(this.tool))
+            {
+                this.tool.HideSelector();
+                this.tool.ShowSelector();
+            }
             SendGeometry();
         }
         public override void Redo()
@@ -60,8 +64,11 @@ namespace NorriLia.Commands
             {
                 this.PathFigure.StartPoint = this.newPoint;
             }
-            this.tool.HideSelector();
-            this.tool.ShowSelector();
+            if (this.tool.BoardParent.SelectedTools.Contains(this.tool))
+            {
+                this.tool.HideSelector();
+                this.tool.ShowSelector();
+            }
             SendGeometry();
         }
         /// <summary>

@@ -192,7 +192,8 @@ namespace NorriLia.Drawing
 
         /// <summary>
         /// A remote add (a partner's tool, a loaded file) sends nothing; a local one sends the tool
-        /// as its saved XML.
+        /// as its saved XML, and a picture's file after it: the XML names the picture only by this
+        /// side's file name, so an Image re-added (undo, redo, paste) would reach the partners empty.
         /// </summary>
         public void AddToolOnBoard(ITool tool, int subBoardId, bool isRemote)
         {
@@ -211,6 +212,12 @@ namespace NorriLia.Drawing
                     SubBoardId = subBoardId,
                     Xml = (tool as IVersionedLoadSave)._SaveV1().ToString()
                 });
+                if (tool is NorriLia.Tools.Image && (tool as NorriLia.Tools.Image).GetImageFinalDestination() != null)
+                {
+                    // The tool is created on the other side before its picture arrives.
+                    SkypeSession.ForceSendMessagesPool();
+                    SkypeSession.SendFile(XmlLoadSaveWorker.GetPicturePath(tool as NorriLia.Tools.Image), new ImageSending() { ToolName = tool.ToolName });
+                }
             }
         }
 

@@ -298,7 +298,9 @@ namespace NorriLia.WPF.UI
                 return;
             }
 
-            bool joining = booking != null && booking.CourseId == Course.Id && booking.Users.Count < Course.MaxStudentsCount;
+            // NewCourse saves an empty maximum as -1: no limit.
+            bool joining = booking != null && booking.CourseId == Course.Id
+                && (Course.MaxStudentsCount < 0 || booking.Users.Count < Course.MaxStudentsCount);
             if (booking != null && !joining)
             {
                 return;
