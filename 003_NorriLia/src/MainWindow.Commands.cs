@@ -208,11 +208,10 @@ namespace NorriLia
                 }
                 return element;
             }).ToList();
-            foreach (ITool tool in tools)
-            {
-                board.RemoveToolFromBoard(tool, true);
-            }
-            board.UndoRedoService.Execute(new CutCommand(tools));
+            // The cut is the command's Redo; its Execute is empty.
+            var command = new CutCommand(tools);
+            command.Redo();
+            board.UndoRedoService.Execute(command);
         }
 
         /// <summary>

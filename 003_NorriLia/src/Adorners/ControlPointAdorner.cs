@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using NorriLia.App.Protocol;
 using NorriLia.Commands;
 using NorriLia.Tools;
 
@@ -191,11 +190,7 @@ namespace NorriLia.Adorners
                     command = new PointMovedCommand(shape, pathFigureOrSegment, oldPoint, MainPoint);
                 }
                 shape.BoardParent.UndoRedoService.Execute(command);
-                shape.BoardParent.SkypeSession.SendMessage(new SyncGeometry()
-                {
-                    ToolName = shape.ToolName,
-                    GeometryString = ((PathGeometry)shape.ContainedGeometry).ToStringEx()
-                });
+                shape.BoardParent.SendGeometry(shape);
             }
             draggedPoint = DraggedPoint.None;
         }

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using NorriLia.App.Protocol;
 using NorriLia.Commands;
 using NorriLia.Drawing;
 using NorriLia.Tools;
@@ -113,18 +112,7 @@ namespace NorriLia.Adorners
                 bottom = Math.Max(bottom + delta.Y, top + MinSize);
 
             resized = true;
-            tool.SetLeft(left);
-            tool.SetTop(top);
-            tool.SetWidth(right - left);
-            tool.SetHeight(bottom - top);
-
-            ObjectResizing message = tool.MessageInstanceCache.ObjectResizing;
-            message.Name = tool.ToolName;
-            message.X = left;
-            message.Y = top;
-            message.Width = right - left;
-            message.Height = bottom - top;
-            board.SkypeSession.SendMessage(message);
+            board.ResizeTool(tool, left, top, right - left, bottom - top);
         }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)

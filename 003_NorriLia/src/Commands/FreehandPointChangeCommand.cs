@@ -28,7 +28,7 @@ namespace NorriLia.Commands
                 tool.HideSelector();
                 tool.ShowSelector();
             }
-            SendGeometry();
+            tool.BoardParent.SendGeometry(tool);
         }
         public override void Redo()
         {
@@ -40,19 +40,7 @@ namespace NorriLia.Commands
                 tool.HideSelector();
                 tool.ShowSelector();
             }
-            SendGeometry();
-        }
-        /// <summary>
-        /// Partners replace their copy of the shape's geometry, as after the drag itself.
-        /// </summary>
-        private void SendGeometry()
-        {
-            NorriLia.Tools.PointShape shape = tool;
-            shape.BoardParent.SkypeSession.SendMessage(new NorriLia.App.Protocol.SyncGeometry()
-            {
-                ToolName = shape.ToolName,
-                GeometryString = System.PathGeometryExts.ToStringEx((System.Windows.Media.PathGeometry)shape.ContainedGeometry)
-            });
+            tool.BoardParent.SendGeometry(tool);
         }
         public FreehandPointChangeCommand(NorriLia.Tools.FreehandLine tool, System.Collections.Generic.List<Point> oldPoints, System.Collections.Generic.List<Point> newPoints, int segmentId)
             : base()

@@ -52,7 +52,7 @@ namespace NorriLia.Commands
                 this.tool.HideSelector();
                 this.tool.ShowSelector();
             }
-            SendGeometry();
+            this.tool.BoardParent.SendGeometry((NorriLia.Tools.PointShape)this.tool);
         }
         public override void Redo()
         {
@@ -69,19 +69,7 @@ namespace NorriLia.Commands
                 this.tool.HideSelector();
                 this.tool.ShowSelector();
             }
-            SendGeometry();
-        }
-        /// <summary>
-        /// Partners replace their copy of the shape's geometry, as after the drag itself.
-        /// </summary>
-        private void SendGeometry()
-        {
-            NorriLia.Tools.PointShape shape = (NorriLia.Tools.PointShape)this.tool;
-            shape.BoardParent.SkypeSession.SendMessage(new NorriLia.App.Protocol.SyncGeometry()
-            {
-                ToolName = shape.ToolName,
-                GeometryString = System.PathGeometryExts.ToStringEx((PathGeometry)shape.ContainedGeometry)
-            });
+            this.tool.BoardParent.SendGeometry((NorriLia.Tools.PointShape)this.tool);
         }
         public PointMovedCommand(NorriLia.Tools.ITool tool, object pathFigureOrLineSegment, System.Windows.Point oldPoint, System.Windows.Point newPoint)
             : base()

@@ -206,7 +206,7 @@ namespace NorriLia.Drawing
             SkypeSession.SendFile(filename, new SendingFileAsBoard());
             foreach (Image image in Tools.OfType<Image>().Where(i => i.GetImageFinalDestination() != null))
             {
-                SkypeSession.SendFile(XmlLoadSaveWorker.GetPicturePath(image), new ImageSending() { ToolName = image.ToolName });
+                SendPicture(image);
             }
         }
     }

@@ -216,9 +216,14 @@ namespace NorriLia.Drawing
                 {
                     // The tool is created on the other side before its picture arrives.
                     SkypeSession.ForceSendMessagesPool();
-                    SkypeSession.SendFile(XmlLoadSaveWorker.GetPicturePath(tool as NorriLia.Tools.Image), new ImageSending() { ToolName = tool.ToolName });
+                    SendPicture(tool as NorriLia.Tools.Image);
                 }
             }
+        }
+
+        private void SendPicture(NorriLia.Tools.Image image)
+        {
+            SkypeSession.SendFile(XmlLoadSaveWorker.GetPicturePath(image), new ImageSending() { ToolName = image.ToolName });
         }
 
         /// <summary>
@@ -267,7 +272,7 @@ namespace NorriLia.Drawing
         /// <summary>
         /// Partners replace their copy of the shape's geometry with this one.
         /// </summary>
-        private void SendGeometry(PointShape shape)
+        public void SendGeometry(PointShape shape)
         {
             SkypeSession.SendMessage(new SyncGeometry()
             {
@@ -494,19 +499,22 @@ namespace NorriLia.Drawing
             }
             else if (insertingTool != null)
             {
-                ResizeInsertingTool(Math.Min(position.X, pressPoint.X), Math.Min(position.Y, pressPoint.Y), Math.Abs(delta.X), Math.Abs(delta.Y));
+                ResizeTool(insertingTool, Math.Min(position.X, pressPoint.X), Math.Min(position.Y, pressPoint.Y), Math.Abs(delta.X), Math.Abs(delta.Y));
             }
         }
 
-        private void ResizeInsertingTool(double x, double y, double width, double height)
+        /// <summary>
+        /// Places and sizes the tool, and sends that live with its cached ObjectResizing.
+        /// </summary>
+        public void ResizeTool(ToolBase tool, double x, double y, double width, double height)
         {
-            insertingTool.SetLeft(x);
-            insertingTool.SetTop(y);
-            insertingTool.SetWidth(width);
-            insertingTool.SetHeight(height);
+            tool.SetLeft(x);
+            tool.SetTop(y);
+            tool.SetWidth(width);
+            tool.SetHeight(height);
 
-            ObjectResizing message = insertingTool.MessageInstanceCache.ObjectResizing;
-            message.Name = insertingTool.ToolName;
+            ObjectResizing message = tool.MessageInstanceCache.ObjectResizing;
+            message.Name = tool.ToolName;
             message.X = x;
             message.Y = y;
             message.Width = width;
@@ -574,7 +582,7 @@ namespace NorriLia.Drawing
                 {
                     // A plain click. A tool without an initial size of its own (0) takes the size
                     // of its content.
-                    ResizeInsertingTool(insertingTool.GetLeft(), insertingTool.GetTop(),
+                    ResizeTool(insertingTool, insertingTool.GetLeft(), insertingTool.GetTop(),
                         insertingTool.InitialWidth > 0 ? insertingTool.InitialWidth : double.NaN,
                         insertingTool.InitialHeight > 0 ? insertingTool.InitialHeight : double.NaN);
                 }
