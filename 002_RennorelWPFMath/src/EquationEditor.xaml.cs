@@ -139,9 +139,8 @@ namespace Rennorel.WPF.Math
         {
             var eqedSelf = d as EquationEditor;
             var val = (bool)e.NewValue;
-            // Only nested editors pass the mode down to their own child editors.
-            if (eqedSelf.GlyphParent != null && eqedSelf.GlyphParent.Parent != null)
-                LogicalTreeHelper.GetChildren(eqedSelf).OfType<EquationEditor>().ToList().ForEach(i => i.IsInEditMode = val);
+            // The slots' editors sit in the glyphs of the rows; each passes the mode on to its own.
+            eqedSelf.rows.SelectMany(i => i.Glyphs).SelectMany(i => i.Children).ToList().ForEach(i => i.IsInEditMode = val);
         }
         #endregion
         #region Constructors

@@ -57,6 +57,24 @@ namespace NorriLia.Tests
         }
 
         [Fact]
+        public void BatchedMessagesSentWhileTheTimerSendsAllArriveInOrder()
+        {
+            SkypeConnector connector = ConnectedToMyself();
+            List<int> received = new List<int>();
+            connector.ListenTo<ObjectMoving>(m => received.Add((int)((ObjectMoving)m).X));
+
+            // A tight loop over many timer ticks, so that appends meet the timer's sends.
+            int count = 0;
+            System.Diagnostics.Stopwatch sending = System.Diagnostics.Stopwatch.StartNew();
+            while (sending.ElapsedMilliseconds < 1000)
+                connector.SendMessage(new ObjectMoving { Name = "a", X = count++, Y = 0 });
+            SpinWait.SpinUntil(() => received.Count >= count, TimeSpan.FromSeconds(10));
+            Thread.Sleep(300);
+
+            Assert.Equal(Enumerable.Range(0, count), received);
+        }
+
+        [Fact]
         public void SendFileDeliversStartProgressAndTheFile()
         {
             SkypeConnector connector = ConnectedToMyself();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -32,6 +33,7 @@ namespace NorriLia.Drawing
                 ITool tool = XmlLoadSaveWorker.CreateTool(XElement.Parse(msg.Xml), this);
                 tool.IsRemote = true;
                 AddToolOnBoard(tool, msg.SubBoardId, true);
+                SetReceivedPicture(tool);
             });
             ApplyRemote<ObjectRemoved>(msg => ApplyToTool<ITool>(msg.Name, tool => RemoveToolFromBoard(tool, false)));
             ApplyRemote<ObjectSelected>(msg => ApplyToTool<ITool>(msg.Name, tool =>
@@ -106,6 +108,10 @@ namespace NorriLia.Drawing
             ApplyRemote<FileReceivingProgress>(msg => ApplyToPicture(msg.AdditionalMessage, image => image.SetRemoteSettingProgress(msg.ActualLength, msg.FullLength)));
             ApplyRemote<FileReceived>(msg =>
             {
+                if (msg.AdditionalMessage is ImageSending)
+                {
+                    receivedPictures[((ImageSending)msg.AdditionalMessage).ToolName] = msg.LocalPath;
+                }
                 ApplyToPicture(msg.AdditionalMessage, image =>
                 {
                     image.RemoteSettingDone();
@@ -118,6 +124,10 @@ namespace NorriLia.Drawing
                         ReplaceCurrentBoard = true,
                         SaveUsersInSession = false
                     }, null);
+                    foreach (ITool tool in Tools)
+                    {
+                        SetReceivedPicture(tool);
+                    }
                 }
             });
 
@@ -158,6 +168,21 @@ namespace NorriLia.Drawing
             if (additionalMessage is ImageSending)
             {
                 ApplyToTool(((ImageSending)additionalMessage).ToolName, apply);
+            }
+        }
+
+        /// <summary>
+        /// The last picture received for each Image tool, by tool name. Pictures travel apart from
+        /// the tools, so one may come before its tool, or before the board file that replaces it.
+        /// </summary>
+        Dictionary<string, string> receivedPictures = new Dictionary<string, string>();
+
+        void SetReceivedPicture(ITool tool)
+        {
+            string path;
+            if (tool is Image && receivedPictures.TryGetValue(tool.ToolName, out path))
+            {
+                ((Image)tool).SetImage(path, true);
             }
         }
 

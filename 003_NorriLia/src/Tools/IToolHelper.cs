@@ -56,7 +56,8 @@ namespace NorriLia.Tools
 
         /// <summary>
         /// Adds the name, position, size, sub-board, stroke and fill; for a ToolBase also its font,
-        /// and for an ITextTool its text. A tool without fill writes no fill attribute.
+        /// and for an ITextTool its text. A tool without fill, which some read as transparent,
+        /// writes no fill attribute.
         /// </summary>
         public static void SerializeStandardParams(this ITool tool, XElement element)
         {
@@ -71,7 +72,7 @@ namespace NorriLia.Tools
             element.Add(new XAttribute("strokeColor", tool.StrokeColor.ToString(CultureInfo.InvariantCulture)));
             element.Add(new XAttribute("strokeThickness", ToString(tool.StrokeThickness)));
             element.Add(new XAttribute("strokeType", tool.StrokeType.ToString()));
-            if (tool.FillColor.HasValue)
+            if (tool.FillColor.HasValue && tool.FillColor.Value.A != 0)
             {
                 element.Add(new XAttribute("fillColor", tool.FillColor.Value.ToString(CultureInfo.InvariantCulture)));
             }

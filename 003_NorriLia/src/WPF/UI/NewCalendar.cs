@@ -176,8 +176,9 @@ namespace NorriLia.WPF.UI
                 block.CourseName = booking.CourseName;
                 block.CourseLevel = booking.Level;
                 block.IsTrialLevel = booking.Level == 0;
-                // The bookings carry no maximum, so it is known only for the course being booked.
-                block.MaxStudentsCount = isCourseKnown ? Course.MaxStudentsCount : booking.Users.Count;
+                // The bookings carry no maximum, so it is known only for the course being booked,
+                // and only when that course has one (-1 is no limit).
+                block.MaxStudentsCount = isCourseKnown && Course.MaxStudentsCount != -1 ? Course.MaxStudentsCount : booking.Users.Count;
                 block.CurrentStudentsCount = booking.Users.Count;
                 block.Segments = Segments(booking.Length);
                 AddBlock(block, column, booking.HalfHour - 1, block.Segments, 2);

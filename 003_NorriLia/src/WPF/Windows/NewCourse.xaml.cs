@@ -195,7 +195,7 @@ namespace NorriLia.WPF.Windows
                 this.txtDescription.Text = this.course.Description;
                 this.txtLength.Text = this.course.Length.ToString();
                 this.txtLevels.Text = this.course.LevelsCount.ToString();
-                this.txtMaxNumOfStudents.SelectedItem = this.course.MaxStudentsCount;
+                this.txtMaxNumOfStudents.Text = this.course.MaxStudentsCount == -1 ? "" : this.course.MaxStudentsCount.ToString();
                 this.txtPrice.Text = this.course.FullPrice.ToString();
                 this.cbAgeRange.SelectedItem = this.cbAgeRange.Items.OfType<AgeRange>().Where(i => i.Id == this.course.AgeRangeId).FirstOrDefault();
                 this.cbAutoApprove.IsChecked = this.course.AutoApprove;

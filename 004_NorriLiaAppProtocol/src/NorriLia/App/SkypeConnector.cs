@@ -628,7 +628,8 @@ namespace NorriLia.App
         {
             if (isInitialized == false) return;
 
-            serializedMessagesPool.Append(MessagesPool.ConstructMessage(msg) + "|");
+            lock (serializedMessagesPool)
+                serializedMessagesPool.Append(MessagesPool.ConstructMessage(msg) + "|");
         }
 
         private void SendViaStream(Message msg)
@@ -657,11 +658,17 @@ namespace NorriLia.App
             if (stop)
                 messagesTimer.Stop();
 
-            if (serializedMessagesPool.Length != 0)
+            string pool = null;
+            lock (serializedMessagesPool)
             {
-                skype.Application[sessionName].SendDatagram(serializedMessagesPool.Remove(serializedMessagesPool.Length - 1, 1).ToString());
-                serializedMessagesPool.Clear();
+                if (serializedMessagesPool.Length != 0)
+                {
+                    pool = serializedMessagesPool.Remove(serializedMessagesPool.Length - 1, 1).ToString();
+                    serializedMessagesPool.Clear();
+                }
             }
+            if (pool != null)
+                skype.Application[sessionName].SendDatagram(pool);
 
             if (stop)
                 messagesTimer.Start();
