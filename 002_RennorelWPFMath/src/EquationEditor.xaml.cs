@@ -273,6 +273,19 @@ namespace Rennorel.WPF.Math
             RefreshCursorControlPosition();
         }
 
+        /// <summary>
+        /// Appends the glyphs of a removed row to the cursor's row, the cursor being at its end, so
+        /// Backspace and Delete join two rows instead of losing one.
+        /// </summary>
+        void JoinRow(Row row)
+        {
+            foreach (var glyph in row.Glyphs)
+            {
+                row.UIHolder.Children.Remove(glyph.UIHolder);
+                CurrentRow.Glyphs.Add(glyph);
+                CurrentRow.UIHolder.Children.Add(glyph.UIHolder);
+            }
+        }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -330,7 +343,7 @@ namespace Rennorel.WPF.Math
             }
             else
             {
-                Keyboard.Focus(this);
+                Keyboard.Focus(GetTopEditor().CurrentFocusedPart);
             }
             OnEquationChanged();
         }
@@ -350,12 +363,12 @@ namespace Rennorel.WPF.Math
 
         protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
+            // Saved so that losing focus can restore the background.
+            oldBkg = this.Background;
             if (IsInEditMode)
             {
                 CursorControl.Visibility = Visibility.Visible;
                 e.Handled = true;
-                // Saved so that losing focus can restore the background.
-                oldBkg = this.Background;
                 this.Background = Brushes.LavenderBlush;
             }
             // Records this part as the target for InsertGlyph, even when it is not in edit mode.
@@ -377,7 +390,7 @@ namespace Rennorel.WPF.Math
         /// </summary>
         private void HandleCursorMovingWithLeftKey()
         {
-            int lastRowPosition = 0;
+            int lastRowPosition = CursorPosition.Row;
             int lastGlyphPosition = 0;
 
             if (CursorPosition.Row == 0 && CursorPosition.Glyph == 0 && GlyphParent != null)
@@ -420,9 +433,10 @@ namespace Rennorel.WPF.Math
                 CursorPosition.Glyph = rows[CursorPosition.Row - 1].Glyphs.Count();
                 CursorPosition.Row -= 1;
             }
-            // When the step lands before a glyph with sub-parts, the cursor enters that glyph's
-            // last part at its end. This editor's cursor is then set back to the saved position.
-            if (NextGlyph != null && NextGlyph.HasSubGlyphs)
+            // When a step within the row lands before a glyph with sub-parts, the cursor enters
+            // that glyph's last part at its end. This editor's cursor is then set back to the saved
+            // position.
+            if (CursorPosition.Glyph < lastGlyphPosition && NextGlyph != null && NextGlyph.HasSubGlyphs)
             {
                 Keyboard.Focus(NextGlyph.Children.Last());
                 NextGlyph.Children.Last().MoveCursorToEnd();
@@ -472,6 +486,8 @@ namespace Rennorel.WPF.Math
 
         private void UserControl_KeyDown(object sender, KeyEventArgs e)
         {
+            if (!IsInEditMode)
+                return;
             if (e.Key == Key.Return)
             {
                 AddRow();
@@ -507,10 +523,12 @@ namespace Rennorel.WPF.Math
                     CurrentRow.Glyphs.Remove(PreviousGlyph);
                     CursorPosition.Glyph -= 1;
                 }
-                else if (rows.Count > 1)
+                else if (CursorPosition.Row > 0)
                 {
+                    var joinedRow = CurrentRow;
                     RemoveCurrentRow();
                     MoveCursorToEndOfCurrentRow();
+                    JoinRow(joinedRow);
                 }
                 OnEquationChanged();
                 e.Handled = true;
@@ -524,8 +542,13 @@ namespace Rennorel.WPF.Math
                     CurrentRow.UIHolder.Children.Remove(NextGlyph.UIHolder);
                     CurrentRow.Glyphs.Remove(NextGlyph);
                 }
-                else if (rows.Count > 1)
+                else if (CursorPosition.Row + 1 < rows.Count)
+                {
+                    CursorPosition.Row += 1;
+                    var joinedRow = CurrentRow;
                     RemoveCurrentRow();
+                    JoinRow(joinedRow);
+                }
                 OnEquationChanged();
                 e.Handled = true;
             }

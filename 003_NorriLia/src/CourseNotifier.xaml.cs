@@ -99,10 +99,10 @@ namespace NorriLia {
 
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             var rect = SystemParameters.WorkArea;
-            // Uses the XAML size, 300×150: a work area ending at 1040 gives Top 890.
+            // The height follows the list, and the window keeps to the work area's bottom right.
             this.Left = rect.Right - this.Width;
-            this.Top = rect.Bottom - this.Height;
             this.Height = courses.ActualHeight + 50;
+            this.Top = rect.Bottom - this.Height;
         }
 
         private void TextBlock_MouseUp(object sender, MouseButtonEventArgs e) {
@@ -116,6 +116,7 @@ namespace NorriLia {
 
         private void courses_SizeChanged(object sender, SizeChangedEventArgs e) {
             this.Height = courses.ActualHeight + 50;
+            this.Top = SystemParameters.WorkArea.Bottom - this.Height;
         }
     }
 }

@@ -53,10 +53,10 @@ namespace NorriLia.App.Protocol
 
         public override void Deserialize(string data)
         {
-            string[] datas = data.Split('@');
+            string[] datas = data.Split(new[] { '@' }, 2);
             ToolName = datas[0];
-            // Split keeps every '@' piece, so a tool name containing '@' shifts the fields. With
-            // no '@', datas has one entry and this index throws.
+            // Only the first '@' separates, so the geometry keeps any of its own. With no '@',
+            // datas has one entry and this index throws.
             GeometryString = datas[1];
         }
 

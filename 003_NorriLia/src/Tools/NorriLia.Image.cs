@@ -90,6 +90,7 @@ namespace NorriLia.Tools
                 if (!FileHelper.IsInFileSizeLimit(dlg.FileName))
                 {
                     System.Windows.MessageBox.Show(T._("File have to be smaller than 5MB."));
+                    ReleaseMouseCapture();
                     return;
                 }
                 // The picture is shown and copied locally first, then the file is sent tagged with

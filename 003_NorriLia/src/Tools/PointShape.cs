@@ -82,6 +82,9 @@ namespace NorriLia.Tools
                 if(value)
                 {
                     var layer = System.Windows.Documents.AdornerLayer.GetAdornerLayer(BoardDesignerParent);
+                    // A repeated selection replaces the frame instead of leaving the old one behind.
+                    if (remoteSelectorAdorner != null)
+                        layer.Remove(remoteSelectorAdorner);
                     remoteSelectorAdorner = new NorriLia.Adorners.RemoteSelectorAdorner(this, BoardDesignerParent, BoardParent);
 		            layer.Add(remoteSelectorAdorner);
                 }

@@ -68,8 +68,8 @@ namespace NorriLia.Tools
         NorriLia.Adorners.RemoteSelectorAdorner remoteSelectorAdorner = null;
         bool isRemoteSelected = false;
         /// <summary>
-        /// Setting true adds a new remote selector adorner, showing that another participant
-        /// selected this tool. Setting false removes the last one added, if any.
+        /// Setting true shows a remote selector adorner, in place of any shown before, showing that
+        /// another participant selected this tool. Setting false removes it, if any.
         /// </summary>
         public bool IsRemoteSelected
         {
@@ -79,6 +79,9 @@ namespace NorriLia.Tools
                 if(value)
                 {
                     var layer = System.Windows.Documents.AdornerLayer.GetAdornerLayer(BoardDesignerParent);
+                    // A repeated selection replaces the frame instead of leaving the old one behind.
+                    if (remoteSelectorAdorner != null)
+                        layer.Remove(remoteSelectorAdorner);
                     remoteSelectorAdorner = new NorriLia.Adorners.RemoteSelectorAdorner(this, BoardDesignerParent, BoardParent);
 		            layer.Add(remoteSelectorAdorner);
                 }

@@ -118,8 +118,9 @@ namespace NorriLia.WPF.UI
         {
             var ucRating = ( RatingControl )d;
             // Keep the clamp limit in step with the star count so the RatingValue setter can never
-            // exceed the visible stars.
+            // exceed the visible stars, and clamp the current rating to it.
             ucRating._maxValue = ( int )e.NewValue;
+            ucRating.RatingValue = ucRating.RatingValue;
             ucRating.RefreshStars ( );
             // Re-applies the current rating to the newly built stars, since rebuilding creates
             // them all unchecked and the rating value itself did not change.
@@ -173,8 +174,9 @@ namespace NorriLia.WPF.UI
         {
 
             // Only ToggleButtons are removed, so any other grid children survive a rebuild. Column
-            // definitions are only ever added, so they accumulate across rebuilds.
+            // definitions are rebuilt with the stars, one per star.
             mainGrid.Children.OfType<ToggleButton> ( ).ToList ( ).ForEach ( i => mainGrid.Children.Remove ( i ) );
+            mainGrid.ColumnDefinitions.Clear ( );
 
             for ( int i = 0; i < StarCount; i++ )
             {

@@ -27,7 +27,9 @@ namespace NorriLia.WPF.Windows
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {            
-            ApplicationSettings.Language = (this.cbLanguages.SelectedValue as Lng).Code.ToLowerInvariant();
+            // With no language chosen, e.g. a stored one that is not listed, the setting stays.
+            if (this.cbLanguages.SelectedValue is Lng)
+                ApplicationSettings.Language = (this.cbLanguages.SelectedValue as Lng).Code.ToLowerInvariant();
             MessageBox.Show(T._("Restart the application to apply changes."));
             this.Close();
         }

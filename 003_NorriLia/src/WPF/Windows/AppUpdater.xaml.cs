@@ -40,7 +40,18 @@ namespace NorriLia.WPF.Windows
 
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            var filename = new ContentDisposition(wc.ResponseHeaders["Content-Disposition"].ToString()).FileName;
+            // A failed download, or one sent with no file name, gives nothing to start.
+            var disposition = e.Error == null ? wc.ResponseHeaders["Content-Disposition"] : null;
+            if (disposition == null)
+            {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBox.Show(this, Rennorel.I18n.T._("Error while updating the application."), "NorriLia", MessageBoxButton.OK, MessageBoxImage.Error);
+                    Application.Current.Shutdown();
+                }));
+                return;
+            }
+            var filename = new ContentDisposition(disposition).FileName;
 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {

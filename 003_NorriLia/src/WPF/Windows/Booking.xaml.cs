@@ -62,9 +62,9 @@ namespace NorriLia.WPF.Windows
 				cbIncludeTrial.Visibility = System.Windows.Visibility.Collapsed;
 			}
 
-		    // A paid course starts read-only and becomes editable only after the credit request
-		    // succeeds; if it fails the window closes, so no booking can be made without a known
-		    // balance.
+		    // A paid course starts read-only and becomes editable, when active, only after the credit
+		    // request succeeds; if it fails the window closes, so no booking can be made without a
+		    // known balance.
 		    if (this.course.Type == "PAYPAL")
 		    {
 		        calendar.Mode = CalendarMode.JustShow;
@@ -89,7 +89,7 @@ namespace NorriLia.WPF.Windows
 		                Dispatcher.BeginInvoke(new Action(() =>
 		                    {
 		                        Credit = i.Credit;
-		                        calendar.Mode = CalendarMode.EditCourseBooking;
+		                        calendar.Mode = this.course.IsActive ? CalendarMode.EditCourseBooking : CalendarMode.JustShow;
 		                    }));
 		            };
 
@@ -202,7 +202,17 @@ namespace NorriLia.WPF.Windows
 				}));
 			};
 
-			ApiCommunicator.SendRequest(apiGetUserCalendar, respOk2, null);
+			// Without the calendar there are no levels to book, so the window closes.
+			Action<IRestResponse> respError2 = (i) =>
+			{
+				Dispatcher.BeginInvoke(new Action(() =>
+				{
+					MessageBox.Show(T._("Error"));
+					Close();
+				}));
+			};
+
+			ApiCommunicator.SendRequest(apiGetUserCalendar, respOk2, respError2);
 
 		}
 
@@ -344,6 +354,7 @@ namespace NorriLia.WPF.Windows
 			    Dispatcher.BeginInvoke(new Action(() =>
 			        {
 			            calendar.RemoveMeFromBooking(courseBooking, false);
+			            pgNetworkActivity.Visibility = Visibility.Collapsed;
 			        }));	
 
 				if (i.Content == "no_credit")
@@ -435,9 +446,20 @@ namespace NorriLia.WPF.Windows
 				}));			
 			};
 
+			// The server keeps the booking, so the calendar shows me in it again.
 			Action<IRestResponse> respError = (i) =>
 			{
-				MessageBox.Show(T._("Error while saving."));
+				Dispatcher.BeginInvoke(new Action(() =>
+				{
+					courseBooking.Users.Add(new NorriLia.Poco.UserInfo { UserId = myUid });
+					if (!calendar.Bookings.Contains(courseBooking))
+					{
+						calendar.Bookings.Add(courseBooking);
+					}
+					calendar.UpdateBookings();
+					pgNetworkActivity.Visibility = Visibility.Collapsed;
+					MessageBox.Show(T._("Error while saving."));
+				}));
 			};
 
 			ApiCommunicator.SendRequest(apiDeleteBooking, respOk, respError);

@@ -13,11 +13,13 @@ namespace NorriLia.WPF.Windows
         /// <summary>
         /// Both callbacks below count completions in msgCounter; in refund mode the window closes
         /// only after the message and the refund request have each succeeded, so the count must
-        /// reach exactly 2.
+        /// reach exactly 2. Another attempt sends again only what has not succeeded yet.
         /// </summary>
         private long targetUserId;
         private bool isRefund = false;
         private int msgCounter = 0;
+        private bool messageSent = false;
+        private bool refundRequested = false;
 
         public ContactUser(long targetUserId, bool isRefund = false)
         {
@@ -45,38 +47,48 @@ namespace NorriLia.WPF.Windows
             req.TargetUserId = this.targetUserId;
             // The callbacks run off the UI thread, so every touch of the window goes through
             // Dispatcher.BeginInvoke.
-            ApiCommunicator.SendRequest(req, (req2) =>
+            if (!messageSent)
             {
-                msgCounter++;
-                // Without a refund only the message is sent, so its first success closes the
-                // window.
-                if ((isRefund && msgCounter == 2) || (!isRefund))
-                    this.Dispatcher.BeginInvoke(new System.Action(() =>
-                    {
-                        Close();
-                    }));
-            }, (err) =>
-            {
-                // A failed message hides the progress bar and keeps the window open for another
-                // attempt.
-                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                ApiCommunicator.SendRequest(req, (req2) =>
                 {
-                    pg.Visibility = Visibility.Hidden;
-                    MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
-                }));
-            });
-            if (isRefund)
-            {
-                // TeacherId is an int, so the long id is cast down.
-                ApiCommunicator.SendRequest(new PostRefundRequest { TeacherId = (int)targetUserId }, (i) =>
-                {
-                    msgCounter++;
-                    if (msgCounter == 2)
+                    messageSent = true;
+                    // Without a refund only the message is sent, so its first success closes the
+                    // window.
+                    if ((isRefund && System.Threading.Interlocked.Increment(ref msgCounter) == 2) || (!isRefund))
                         this.Dispatcher.BeginInvoke(new System.Action(() =>
                         {
                             Close();
                         }));
-                }, null);
+                }, (err) =>
+                {
+                    // A failed message hides the progress bar and keeps the window open for another
+                    // attempt.
+                    this.Dispatcher.BeginInvoke(new System.Action(() =>
+                    {
+                        pg.Visibility = Visibility.Hidden;
+                        MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
+                    }));
+                });
+            }
+            if (isRefund && !refundRequested)
+            {
+                // TeacherId is an int, so the long id is cast down.
+                ApiCommunicator.SendRequest(new PostRefundRequest { TeacherId = (int)targetUserId }, (i) =>
+                {
+                    refundRequested = true;
+                    if (System.Threading.Interlocked.Increment(ref msgCounter) == 2)
+                        this.Dispatcher.BeginInvoke(new System.Action(() =>
+                        {
+                            Close();
+                        }));
+                }, (err) =>
+                {
+                    this.Dispatcher.BeginInvoke(new System.Action(() =>
+                    {
+                        pg.Visibility = Visibility.Hidden;
+                        MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
+                    }));
+                });
             }
         }
     }

@@ -128,8 +128,8 @@ namespace NorriLia.WPF.Windows
                 var c = categories.ToList();
 
                 // An Id of -1 in the first entry marks a placeholder item that cannot be saved as
-                // a real category, so it is dropped. categories[0] throws on an empty list.
-                if (categories[0].Id == -1)
+                // a real category, so it is dropped.
+                if (categories.Count > 0 && categories[0].Id == -1)
                 {
                     c.RemoveAt(0);
                 }
@@ -151,7 +151,7 @@ namespace NorriLia.WPF.Windows
                     {
                         var c = i.Categories.ToList();
 
-                        if (i.Categories[0].Id == -1)
+                        if (i.Categories.Count > 0 && i.Categories[0].Id == -1)
                         {
                             c.RemoveAt(0);
                         }
@@ -161,6 +161,11 @@ namespace NorriLia.WPF.Windows
                         cbCategories.ItemsSource = c.OrderBy(y => y.Name);
 
                         cbCategories.SelectedIndex = 0;
+                        if (this.course != null)
+                        {
+                            // An edited course keeps its own category, now that the list holds it.
+                            cbCategories.SelectedItem = c.FirstOrDefault(y => y.Id == this.course.CategoryId) ?? cbCategories.SelectedItem;
+                        }
                     }));
                 }));
             }
@@ -201,7 +206,7 @@ namespace NorriLia.WPF.Windows
                 this.cbAutoApprove.IsChecked = this.course.AutoApprove;
                 // The category is matched against the items present at this moment. When
                 // categories are fetched from the server, ItemsSource is set later on the
-                // dispatcher and the later SelectedIndex = 0 replaces this choice.
+                // dispatcher, which then selects the course's category itself.
                 this.cbCategories.SelectedItem = this.cbCategories.Items.OfType<Category>().Where(i => i.Id == this.course.CategoryId).FirstOrDefault();
                 this.cbHasTrial.IsChecked = this.course.HasTrialLevel;
                 this.cbType.SelectedItem = this.cbType.Items.OfType<CourseType>().Where(i => i.Type == this.course.Type).FirstOrDefault();
@@ -324,6 +329,7 @@ namespace NorriLia.WPF.Windows
                                 MessageBox.Show(Rennorel.I18n.T._("You can create just one course in the trial mode."));
                                 return;
                             }
+                            MessageBox.Show(Rennorel.I18n.T._("Error while saving."));
                         }));
                     }));
                 }
@@ -358,6 +364,7 @@ namespace NorriLia.WPF.Windows
                                 MessageBox.Show(Rennorel.I18n.T._("You can create just one course in the trial mode."));
                                 return;
                             }
+                            MessageBox.Show(Rennorel.I18n.T._("Error while saving."));
                         }));
                     }));
                 }

@@ -658,20 +658,24 @@ namespace NorriLia.App
             if (stop)
                 messagesTimer.Stop();
 
-            string pool = null;
-            lock (serializedMessagesPool)
+            try
             {
-                if (serializedMessagesPool.Length != 0)
+                // The pool is cleared only once it is sent, so a failed send keeps it whole, separators
+                // included, for the next try.
+                lock (serializedMessagesPool)
                 {
-                    pool = serializedMessagesPool.Remove(serializedMessagesPool.Length - 1, 1).ToString();
-                    serializedMessagesPool.Clear();
+                    if (serializedMessagesPool.Length != 0)
+                    {
+                        skype.Application[sessionName].SendDatagram(serializedMessagesPool.ToString(0, serializedMessagesPool.Length - 1));
+                        serializedMessagesPool.Clear();
+                    }
                 }
             }
-            if (pool != null)
-                skype.Application[sessionName].SendDatagram(pool);
-
-            if (stop)
-                messagesTimer.Start();
+            finally
+            {
+                if (stop)
+                    messagesTimer.Start();
+            }
         }
 
         static Dictionary<int, Action<UserContact>> asyncUsersSearchingHandlers = new Dictionary<int, Action<UserContact>>();
