@@ -47,6 +47,16 @@ namespace NorriLia.WPF.Windows
             req.TargetUserId = this.targetUserId;
             // The callbacks run off the UI thread, so every touch of the window goes through
             // Dispatcher.BeginInvoke.
+            // A failed request hides the progress bar and keeps the window open for another
+            // attempt.
+            System.Action<IRestResponse> sendingFailed = (err) =>
+            {
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    pg.Visibility = Visibility.Hidden;
+                    MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
+                }));
+            };
             if (!messageSent)
             {
                 ApiCommunicator.SendRequest(req, (req2) =>
@@ -59,16 +69,7 @@ namespace NorriLia.WPF.Windows
                         {
                             Close();
                         }));
-                }, (err) =>
-                {
-                    // A failed message hides the progress bar and keeps the window open for another
-                    // attempt.
-                    this.Dispatcher.BeginInvoke(new System.Action(() =>
-                    {
-                        pg.Visibility = Visibility.Hidden;
-                        MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
-                    }));
-                });
+                }, sendingFailed);
             }
             if (isRefund && !refundRequested)
             {
@@ -81,14 +82,7 @@ namespace NorriLia.WPF.Windows
                         {
                             Close();
                         }));
-                }, (err) =>
-                {
-                    this.Dispatcher.BeginInvoke(new System.Action(() =>
-                    {
-                        pg.Visibility = Visibility.Hidden;
-                        MessageBox.Show(Rennorel.I18n.T._("Error while sending."));
-                    }));
-                });
+                }, sendingFailed);
             }
         }
     }
