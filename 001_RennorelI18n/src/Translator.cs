@@ -10,7 +10,7 @@ namespace Rennorel.I18n
     /// </summary>
     public static class Translator
     {
-        static bool unitState = false;
+        static bool passThrough = false;
         /// <summary>
         /// To speed work up readed resources placed when it is firstly used
         /// </summary>
@@ -32,7 +32,7 @@ namespace Rennorel.I18n
                 // and that throw surfaces as TypeInitializationException.
                 if (I18nSettings.NoThrowsMode)
                 {
-                    unitState = true;
+                    passThrough = true;
                     return;
                 }
                 else
@@ -53,7 +53,7 @@ namespace Rennorel.I18n
         /// <returns>Translated version of string. depends on localization settings</returns>
         public static string Translate(string text)
         {
-            if (unitState)
+            if (passThrough)
             {
                 return text;
             }

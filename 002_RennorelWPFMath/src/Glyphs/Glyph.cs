@@ -16,7 +16,7 @@ namespace Rennorel.WPF.Math.Glyphs
     internal abstract class Glyph
     {
         internal const double MiniFontSize = 10;
-        internal const double MediumFontsize = 15;
+        internal const double MediumFontSize = 15;
 
         internal Glyph(EquationEditor parent)
         {

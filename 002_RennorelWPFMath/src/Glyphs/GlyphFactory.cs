@@ -13,7 +13,7 @@ namespace Rennorel.WPF.Math.Glyphs
     internal static class GlyphFactory
     {
         static Dictionary<char, Type> glyphs = new Dictionary<char, Type>();
-        static Dictionary<Type, string> glyphsBySerializing = new Dictionary<Type, string>();
+        static Dictionary<Type, string> serializeMarkers = new Dictionary<Type, string>();
 
         static GlyphFactory()
         {
@@ -36,9 +36,9 @@ namespace Rennorel.WPF.Math.Glyphs
                             }
                             // Each type keeps the serialize name of the first attribute read, so
                             // every attribute on one class should use the same name.
-                            if (!glyphsBySerializing.ContainsKey(type))
+                            if (!serializeMarkers.ContainsKey(type))
                             {
-                                glyphsBySerializing.Add(type, (att as GlyphMarkerAttribute).SerializeMarker);
+                                serializeMarkers.Add(type, (att as GlyphMarkerAttribute).SerializeMarker);
                             }
                         }
                     }
@@ -61,9 +61,7 @@ namespace Rennorel.WPF.Math.Glyphs
                     BindingFlags.NonPublic | BindingFlags.Instance,
                     null, new Type[] { typeof(EquationEditor) }, null);
 
-                var invokation = constructor.Invoke(new object[] { parent }) as Glyph;
-
-                return invokation;
+                return constructor.Invoke(new object[] { parent }) as Glyph;
             }
             else
             {
@@ -77,7 +75,7 @@ namespace Rennorel.WPF.Math.Glyphs
         /// </summary>
         public static XElement SerializeGlyph(Glyph glyph)
         {
-            var serialized = new XElement(glyphsBySerializing[glyph.GetType()]);
+            var serialized = new XElement(serializeMarkers[glyph.GetType()]);
             glyph.Serialize(serialized);
             return serialized;
         }
@@ -89,20 +87,20 @@ namespace Rennorel.WPF.Math.Glyphs
         public static Glyph DeserializeGlyph(XElement glyphElement, EquationEditor parent)
         {
             string glyphMarker = glyphElement.Name.LocalName;
-            if (glyphsBySerializing.ContainsValue(glyphMarker))
+            if (serializeMarkers.ContainsValue(glyphMarker))
             {
                 // When several types share a name, the first match in the dictionary is used.
-                Type glyphType = (from i in glyphsBySerializing where i.Value == glyphMarker select i).First().Key;
+                Type glyphType = (from i in serializeMarkers where i.Value == glyphMarker select i).First().Key;
 
                 ConstructorInfo constructor = glyphType.GetConstructor(
                     BindingFlags.NonPublic | BindingFlags.Instance,
                     null, new Type[] { typeof(EquationEditor) }, null);
 
-                var invokation = constructor.Invoke(new object[] { parent }) as Glyph;
+                var glyph = constructor.Invoke(new object[] { parent }) as Glyph;
                 // Loading happens after construction, so child editors already exist when data is
                 // matched to them.
-                invokation.Deserialize(glyphElement);
-                return invokation;
+                glyph.Deserialize(glyphElement);
+                return glyph;
             }
             else
             {

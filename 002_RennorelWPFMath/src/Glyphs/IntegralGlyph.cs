@@ -24,7 +24,7 @@ namespace Rennorel.WPF.Math.Glyphs
             // Children[0] is the upper limit, shown above the sign at font size 10.
             this.Children.Add(parent.CreateChildEditor(this));
             up.Children.Add(this.Children.Last());
-            this.Children.Last().FontSize = 10;
+            this.Children.Last().FontSize = MiniFontSize;
             this.Children.Last().HorizontalAlignment = HorizontalAlignment.Center;
 
             // The sign is drawn at 28 so that it spans both limit slots.
@@ -37,7 +37,7 @@ namespace Rennorel.WPF.Math.Glyphs
             // Children[1] is the lower limit, shown below the sign.
             this.Children.Add(parent.CreateChildEditor(this));
             up.Children.Add(this.Children.Last());
-            this.Children.Last().FontSize = 10;
+            this.Children.Last().FontSize = MiniFontSize;
             this.Children.Last().HorizontalAlignment = HorizontalAlignment.Center;
 
             layout.Children.Add(up);

@@ -35,7 +35,7 @@ namespace Rennorel.WPF.Math.Glyphs
             under_root.Margin = new Thickness(0, 1, 0, 0);
             under_root.VerticalAlignment = VerticalAlignment.Top;
             under_root.HorizontalAlignment = HorizontalAlignment.Left;
-            under_root.FontSize = MediumFontsize;
+            under_root.FontSize = MediumFontSize;
             under_root.BorderBrush = Brushes.Black;
             under_root.BorderThickness = new Thickness(0, 1, 0, 0);
             // The top padding keeps the content off the overline.

@@ -23,7 +23,7 @@ namespace Rennorel.WPF.Math.Glyphs
             // Children[0] is the upper limit at font size 10, centered over the sign.
             this.Children.Add(parent.CreateChildEditor(this));
             up.Children.Add(this.Children.Last());
-            this.Children.Last().FontSize = 10;
+            this.Children.Last().FontSize = MiniFontSize;
             this.Children.Last().HorizontalAlignment = HorizontalAlignment.Center;
 
             // The size of 28 makes the sign tall enough to span both limits.
@@ -36,7 +36,7 @@ namespace Rennorel.WPF.Math.Glyphs
             // Children[1] is the lower limit.
             this.Children.Add(parent.CreateChildEditor(this));
             up.Children.Add(this.Children.Last());
-            this.Children.Last().FontSize = 10;
+            this.Children.Last().FontSize = MiniFontSize;
             this.Children.Last().HorizontalAlignment = HorizontalAlignment.Center;
 
             layout.Children.Add(up);
