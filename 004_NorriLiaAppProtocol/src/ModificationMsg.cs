@@ -32,16 +32,16 @@ namespace NorriLia.App.Protocol
     [MessageSign("SUBSWITCH")]
     public class SubBoardSwitched : Message
     {
-        public int SubboardId { get; set; }
+        public int SubBoardId { get; set; }
 
         public override void Deserialize(string data)
         {
-            SubboardId = int.Parse(data, CultureInfo.InvariantCulture);
+            SubBoardId = int.Parse(data, CultureInfo.InvariantCulture);
         }
 
         public override string Serialize()
         {
-            return SubboardId.ToString(CultureInfo.InvariantCulture);
+            return SubBoardId.ToString(CultureInfo.InvariantCulture);
         }
     }
 

@@ -23,7 +23,7 @@ namespace NorriLia.Tests
                 new CursorMove { X = 1.5, Y = -2.25 },
                 new FLineStart { X = 3, Y = 4.5 },
                 new Freeline { X = 5.5, Y = 6 },
-                new SubBoardSwitched { SubboardId = 3 },
+                new SubBoardSwitched { SubBoardId = 3 },
                 new RemoveSubBoard { SubBoardId = 2 },
                 new SendingFileAsBoard(),
                 new SyncGeometry { ToolName = "line1", GeometryString = "M0,0 L1.5,2" },

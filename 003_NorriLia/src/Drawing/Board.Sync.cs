@@ -97,7 +97,7 @@ namespace NorriLia.Drawing
 
             #region Sub-boards
 
-            ApplyRemote<SubBoardSwitched>(msg => SwitchSubBoard(msg.SubboardId, false));
+            ApplyRemote<SubBoardSwitched>(msg => SwitchSubBoard(msg.SubBoardId, false));
             ApplyRemote<App.Protocol.RemoveSubBoard>(msg => RemoveSubBoard(msg.SubBoardId, false));
 
             #endregion

@@ -120,7 +120,7 @@ namespace NorriLia.Drawing
             Content = CurrentSubBoard.Parent;
 
             if (notifyOthers)
-                SkypeSession.SendMessage(new SubBoardSwitched() { SubboardId = id });
+                SkypeSession.SendMessage(new SubBoardSwitched() { SubBoardId = id });
         }
 
         /// <summary>

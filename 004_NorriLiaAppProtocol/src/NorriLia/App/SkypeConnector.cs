@@ -185,7 +185,7 @@ namespace NorriLia.App
             {
                 foreach (User user in skype.Application[ApplicationInvitationChannel].ConnectableUsers)
                 {
-                    yield return new UserContact(user as User);
+                    yield return new UserContact(user);
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace NorriLia.App
         {
             if (invitationReceived != null)
             {
-                invitationReceived((inv as Invitation));
+                invitationReceived(inv);
             }
         }
 
@@ -354,10 +354,10 @@ namespace NorriLia.App
                     string folderName = GetSessionTempDirectory(pApp.Name);
                     string nm = m.FileUid.ToString().Replace("-", "").Substring(0, 12) + "_" + Path.GetFileName(m.FileName);
                     string filename = Path.Combine(folderName, nm.Substring(0, Math.Min(259, nm.Length)));
-                    Message addmsgexpmt = null;
+                    Message additionalMessage = null;
                     if (!string.IsNullOrWhiteSpace(m.SerializedAdditionalMessage))
                     {
-                        addmsgexpmt = MessagesPool.ParseMessages(m.SerializedAdditionalMessage, pStreams[1].PartnerHandle)[0];
+                        additionalMessage = MessagesPool.ParseMessages(m.SerializedAdditionalMessage, pStreams[1].PartnerHandle)[0];
                     }
                     filesReceiving.Add(m.FileUid, new FileReceiving()
                     {
@@ -368,7 +368,7 @@ namespace NorriLia.App
                     DistributeMessage(pApp.Name, new FileStartReceiving()
                     {
                         PartnerHandle = pStreams[1].PartnerHandle,
-                        AdditionalMessage = addmsgexpmt,
+                        AdditionalMessage = additionalMessage,
                         FileUid = m.FileUid
                     });
                 }
@@ -387,17 +387,17 @@ namespace NorriLia.App
                     {
                         receiving.FileStream.Write(data, 0, data.Length);
                         receiving.AlreadyWrittenLength += data.Length;
-                        Message addmsgexpmt = null;
+                        Message additionalMessage = null;
                         if (!string.IsNullOrWhiteSpace(receiving.Message.SerializedAdditionalMessage))
                         {
-                            addmsgexpmt = MessagesPool.ParseMessages(receiving.Message.SerializedAdditionalMessage, pStreams[1].PartnerHandle)[0];
+                            additionalMessage = MessagesPool.ParseMessages(receiving.Message.SerializedAdditionalMessage, pStreams[1].PartnerHandle)[0];
                         }
                         DistributeMessage(pApp.Name, new FileReceivingProgress()
                         {
                             PartnerHandle = pStreams[1].PartnerHandle,
                             FullLength = receiving.Message.FileSize,
                             ActualLength = receiving.AlreadyWrittenLength,
-                            AdditionalMessage = addmsgexpmt,
+                            AdditionalMessage = additionalMessage,
                             FileUid = chunk.FileUid
                         });
 
@@ -411,7 +411,7 @@ namespace NorriLia.App
                             {
                                 PartnerHandle = pStreams[1].PartnerHandle,
                                 LocalPath = filename,
-                                AdditionalMessage = addmsgexpmt,
+                                AdditionalMessage = additionalMessage,
                                 FileUid = chunk.FileUid
                             });
                             filesReceiving.Remove(chunk.FileUid);
@@ -564,11 +564,11 @@ namespace NorriLia.App
         /// <param name="func">Действие, применяемое на встречу сообщения</param>
         public void ListenTo<T>(Action<Message> func) where T : Message
         {
-            if (!listners[sessionName].ContainsKey(typeof(T)))
+            if (!listeners[sessionName].ContainsKey(typeof(T)))
             {
-                listners[sessionName].Add(typeof(T), new List<Action<Message>>());
+                listeners[sessionName].Add(typeof(T), new List<Action<Message>>());
             }
-            listners[sessionName][typeof(T)].Add(func);
+            listeners[sessionName][typeof(T)].Add(func);
         }
         /// <summary>
         /// Привязывает действие к обработке всех сообщений в текущем сеансе.
@@ -583,7 +583,7 @@ namespace NorriLia.App
         /// Слушатели для различных сообщений.
         /// </summary>
         /// <remarks>Ключ - название сеанса</remarks>
-        static Dictionary<string, Dictionary<Type, List<Action<Message>>>> listners = new Dictionary<string, Dictionary<Type, List<Action<Message>>>>();
+        static Dictionary<string, Dictionary<Type, List<Action<Message>>>> listeners = new Dictionary<string, Dictionary<Type, List<Action<Message>>>>();
         /// <summary>
         /// Слушатели для всех сообщений.
         /// </summary>
@@ -601,11 +601,11 @@ namespace NorriLia.App
             {
                 generalListeners[sessionName].ForEach(i => i(msg));
             }
-            if (listners.ContainsKey(sessionName))
+            if (listeners.ContainsKey(sessionName))
             {
-                if (listners[sessionName].ContainsKey(msgType))
+                if (listeners[sessionName].ContainsKey(msgType))
                 {
-                    listners[sessionName][msgType].ForEach(i => i(msg));
+                    listeners[sessionName][msgType].ForEach(i => i(msg));
                 }
             }
         }
@@ -618,7 +618,7 @@ namespace NorriLia.App
         {
             if (isInitialized == false) return;
 
-            SendViaStream(msg);
+            SendDatagram(msg);
         }
         /// <summary>
         /// Отправляет сеанс для последующей отсылки в пакетном режиме
@@ -632,7 +632,7 @@ namespace NorriLia.App
                 serializedMessagesPool.Append(MessagesPool.ConstructMessage(msg) + "|");
         }
 
-        private void SendViaStream(Message msg)
+        private void SendDatagram(Message msg)
         {
             skype.Application[sessionName].SendDatagram(MessagesPool.ConstructMessage(msg));
         }
@@ -701,7 +701,7 @@ namespace NorriLia.App
         {
             this.sessionName = sessionName;
 
-            listners.Add(sessionName, new Dictionary<Type, List<Action<Message>>>());
+            listeners.Add(sessionName, new Dictionary<Type, List<Action<Message>>>());
             generalListeners.Add(sessionName, new List<Action<Message>>());
 
             if (isAttached)
