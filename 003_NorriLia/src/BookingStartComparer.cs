@@ -13,9 +13,9 @@ namespace NorriLia
         {
             return a.Start == b.Start;
         }
-        public int GetHashCode(Booking rs)
+        public int GetHashCode(Booking booking)
         {
-            return rs.Start.GetHashCode();
+            return booking.Start.GetHashCode();
         }
     }
 }

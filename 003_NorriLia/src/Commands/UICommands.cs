@@ -34,14 +34,14 @@ namespace NorriLia.Commands
                 // call alone.
                 if (item is NorriLia.Tools.ITextTool)
                 {
-                    NorriLia.Tools.ITextTool ittool = item as NorriLia.Tools.ITextTool;
+                    NorriLia.Tools.ITextTool textTool = item as NorriLia.Tools.ITextTool;
                     //Convert and send to protocol only if text tool containes a not empty text
-                    if (!string.IsNullOrWhiteSpace(ittool.Text))
+                    if (!string.IsNullOrWhiteSpace(textTool.Text))
                     {
                         item.BoardParent.SkypeSession.SendMessage(new NorriLia.App.Protocol.ObjectTextChanging()
                         {
                             Name = item.ToolName,
-                            Text = ittool.Text
+                            Text = textTool.Text
                         });
                     }
                 }
@@ -120,7 +120,7 @@ namespace NorriLia.Commands
         }
         public static RoutedUICommand SendToBack
         {
-            get { return sendToback; }
+            get { return sendToBack; }
         }
         public static RoutedUICommand GoToCustomersForum
         {
@@ -165,7 +165,7 @@ namespace NorriLia.Commands
         private static RoutedUICommand bringForward = new RoutedUICommand(T._("Bring Forward"), "BringForward", typeof(UICommands));
         private static RoutedUICommand bringToFront = new RoutedUICommand(T._("Bring To Front"), "BringToFront", typeof(UICommands));
         private static RoutedUICommand sendBackward = new RoutedUICommand(T._("Send Backward"), "SendBackward", typeof(UICommands));
-        private static RoutedUICommand sendToback = new RoutedUICommand(T._("Send To Back"), "SendToBack", typeof(UICommands));
+        private static RoutedUICommand sendToBack = new RoutedUICommand(T._("Send To Back"), "SendToBack", typeof(UICommands));
         private static RoutedUICommand goToCustomersForum = new RoutedUICommand(T._("Customers Forum..."), "GoToCustomersForum", typeof(UICommands));
         private static RoutedUICommand goToHelp = new RoutedUICommand(T._("Online Help..."), "GoToHelp", typeof(UICommands));
     }

@@ -21,12 +21,10 @@ namespace NorriLia.Tools
 
             // All segments are kept in this one open figure starting at (0,0), so the first curve
             // is drawn from the origin.
-            Point tmp = new Point(0, 0);
-            List<PathSegment> tmpSegments = new List<PathSegment>(3);
-            List<PathFigure> tmpFigures = new List<PathFigure>(1);
-            PathFigure tmpPath = new PathFigure(tmp, tmpSegments, false);
-            tmpFigures.Add(tmpPath);
-            geometry.Figures.Add(tmpPath);
+            Point start = new Point(0, 0);
+            List<PathSegment> segments = new List<PathSegment>(3);
+            PathFigure figure = new PathFigure(start, segments, false);
+            geometry.Figures.Add(figure);
         }
 
         protected override System.Windows.Media.Geometry DefiningGeometry

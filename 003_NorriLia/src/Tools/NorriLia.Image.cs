@@ -118,7 +118,7 @@ namespace NorriLia.Tools
         /// </summary>
         public void SetImage(string filename, bool isRemoteSetting = false, Board parent = null)
         {
-            BitmapImage img1 = new BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
 
             string filePath = filename;
 
@@ -140,14 +140,14 @@ namespace NorriLia.Tools
 
             try
             {
-                img1.BeginInit();
+                bitmap.BeginInit();
                 // OnLoad reads the whole file during EndInit, so the file is not held open
                 // afterwards.
-                img1.CacheOption = BitmapCacheOption.OnLoad;
-                img1.UriSource = new Uri(filePath);
-                img1.EndInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.UriSource = new Uri(filePath);
+                bitmap.EndInit();
 
-                img.Source = img1;
+                img.Source = bitmap;
                 // The grey placeholder is cleared only once a bitmap has loaded.
                 grid.Background = Brushes.Transparent;
             }catch { }

@@ -36,11 +36,9 @@ namespace NorriLia.Tools
             var start = new Point(0, 0);
 
             var segments = new List<PathSegment>(3);
-            var figures = new List<PathFigure>(1);
 
             // false leaves the figure open, so the last point is not joined back to the start.
             var fig = new PathFigure(start, segments, false);
-            figures.Add(fig);
             geometry.Figures.Add(fig);
 
             // Adds a first segment so that MoveLastEndPoint has a last segment to move.

@@ -256,7 +256,7 @@ namespace NorriLia.Tools
         {
             // A fill that is not a solid brush, null included, reads as Transparent rather than
             // null. Setting null removes the fill.
-            get { return (Fill is SolidColorBrush) == false ? (Nullable<Color>)Colors.Transparent : ((SolidColorBrush)Fill).Color; }
+            get { return (Fill is SolidColorBrush) == false ? Colors.Transparent : ((SolidColorBrush)Fill).Color; }
             set { if(value != null) Fill = new SolidColorBrush((Color)value); else Fill = null; } 
         }
         

@@ -38,9 +38,9 @@ namespace NorriLia.Tools
         /// </summary>
         XElement IVersionedLoadSave._SaveV1()
         {
-            var xmlCheck = new XElement(Tool.Equation.ToString());
-            IToolHelper.SerializeStandardParams(this, xmlCheck);
-            return xmlCheck;
+            var element = new XElement(Tool.Equation.ToString());
+            IToolHelper.SerializeStandardParams(this, element);
+            return element;
         }
 
         void IVersionedLoadSave._LoadV1(XElement element, Board parent)
