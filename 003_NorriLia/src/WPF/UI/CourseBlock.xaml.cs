@@ -151,8 +151,8 @@ namespace NorriLia.WPF.UI
         private static void OnIsTrialLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var block = (CourseBlock)d;
-            var actLevel = (bool)e.NewValue;
-            if (actLevel)
+            var isTrialLevel = (bool)e.NewValue;
+            if (isTrialLevel)
             {
                 block.panLevel.Visibility = Visibility.Collapsed;
                 block.panTrial.Visibility = Visibility.Visible;

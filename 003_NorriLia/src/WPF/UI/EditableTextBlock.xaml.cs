@@ -72,10 +72,10 @@ namespace NorriLia.WPF.UI
 			DependencyPropertyChangedEventArgs e)
 		{
 			var target = d as EditableTextBlock;
-			var oldIsInEditMode = (bool)e.NewValue;
+			var isInEditMode = (bool)e.NewValue;
 			// The TextBox replaces the label and gets all its text selected, so typing overwrites
 			// the old text.
-			if (oldIsInEditMode)
+			if (isInEditMode)
 			{
 				target.tb.Visibility = Visibility.Collapsed;
 				target.txt.Visibility = Visibility.Visible;

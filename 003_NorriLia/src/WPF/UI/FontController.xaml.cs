@@ -32,12 +32,12 @@ namespace NorriLia.WPF.UI
             // Runs only when the collection instance is replaced. Adding to or removing from the
             // same collection neither updates this visibility nor refreshes the converters.
             var target = d as FontController;
-            var oldElement = e.NewValue as ObservableCollection<ToolBase>;
+            var selectedTools = e.NewValue as ObservableCollection<ToolBase>;
             // The controller is hidden for a null or empty selection. The glyph panel appears when
             // any item is an Equation, and the font row hides when every item is one.
-            if (oldElement != null && oldElement.Count() > 0)
+            if (selectedTools != null && selectedTools.Count() > 0)
             {
-                var equations = oldElement.Where(i => i is Equation);
+                var equations = selectedTools.Where(i => i is Equation);
                 if (equations.Any())
                 {
                     target.equationEditor.Visibility = Visibility.Visible;
@@ -47,7 +47,7 @@ namespace NorriLia.WPF.UI
                     target.equationEditor.Visibility = Visibility.Collapsed;
                 }
 
-                if (equations.Count() == oldElement.Count())
+                if (equations.Count() == selectedTools.Count())
                 {
                     target.panFontEditor.Visibility = Visibility.Collapsed;
                 }

@@ -40,10 +40,9 @@ namespace NorriLia.WPF.UI
                     var request = System.Net.WebRequest.Create(Net.ApiCommunicator.ApiUrl + "/vrs.php?chck");
                     var response = request.GetResponse();
                     var stream = response.GetResponseStream();
-                    string str = string.Empty;
                     using (var sr = new System.IO.StreamReader(stream))
                     {
-                        str = (sr.ReadToEnd());
+                        string str = sr.ReadToEnd();
                         // A reply that is not a whole number throws here and takes the same path
                         // as a failed connection.
                         int ver = int.Parse(str);

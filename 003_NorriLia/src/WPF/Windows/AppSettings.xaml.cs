@@ -40,7 +40,7 @@ namespace NorriLia.WPF.Windows
         }
     }
 
-    public static class S
+    public static class StringExts
     {
         public static string ToUpperFirstLetter(this string source)
         {

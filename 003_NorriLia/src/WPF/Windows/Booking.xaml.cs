@@ -149,7 +149,7 @@ namespace NorriLia.WPF.Windows
 				UserId = this.course.TeacherId
 			};
 
-			Action<GetUserCalendar> respOk2 = (i) =>
+			Action<GetUserCalendar> calendarOk = (i) =>
 			{
 				Dispatcher.BeginInvoke(new Action(() =>
 				{
@@ -190,10 +190,10 @@ namespace NorriLia.WPF.Windows
 
 					// If the teacher's time zone id matches no zone on this machine, the whole
 					// time-zone row is hidden instead of showing an empty label.
-					var q = TimeZoneInfo.GetSystemTimeZones().Where(y => y.Id == i.Response.TeacherInfo.Timezone);
-					if (q.Any())
+					var teacherZones = TimeZoneInfo.GetSystemTimeZones().Where(y => y.Id == i.Response.TeacherInfo.Timezone);
+					if (teacherZones.Any())
 					{
-						txtTimezone.Text = q.First().DisplayName;
+						txtTimezone.Text = teacherZones.First().DisplayName;
 					}
 					else
 					{
@@ -203,7 +203,7 @@ namespace NorriLia.WPF.Windows
 			};
 
 			// Without the calendar there are no levels to book, so the window closes.
-			Action<IRestResponse> respError2 = (i) =>
+			Action<IRestResponse> calendarError = (i) =>
 			{
 				Dispatcher.BeginInvoke(new Action(() =>
 				{
@@ -212,7 +212,7 @@ namespace NorriLia.WPF.Windows
 				}));
 			};
 
-			ApiCommunicator.SendRequest(apiGetUserCalendar, respOk2, respError2);
+			ApiCommunicator.SendRequest(apiGetUserCalendar, calendarOk, calendarError);
 
 		}
 
@@ -254,9 +254,7 @@ namespace NorriLia.WPF.Windows
 		    // always pass; a PAYPAL course needs credit of at least one level's price.
 		    if (Credit - this.course.PricePerLevel >= 0 && this.course.Type == "PAYPAL" || this.course.Type == "FREE" || this.course.Type == "CODE")
 		    {
-		        // Despite its name, this holds every booking by this user in this course, whatever
-		        // the hour.
-		        IEnumerable<NorriLia.Poco.CourseBooking> bookingsInTheSameHour =
+		        IEnumerable<NorriLia.Poco.CourseBooking> myBookingsInCourse =
 		            calendar.Bookings.Where(
 		                i => i.CourseId == this.course.Id && i.Users.Select(y => y.UserId).Contains(myUid));
 
@@ -267,9 +265,9 @@ namespace NorriLia.WPF.Windows
 		        // reached nothing more can be booked.
 		        if (level.Level == -1)
 		        {
-		            if (bookingsInTheSameHour.Any())
+		            if (myBookingsInCourse.Any())
 		            {
-		                int maxLevel = bookingsInTheSameHour.Max(i => i.Level);
+		                int maxLevel = myBookingsInCourse.Max(i => i.Level);
 		                if (maxLevel < this.course.LevelsCount)
 		                {
 		                    booking.LevelNumber = ++maxLevel;
@@ -292,14 +290,14 @@ namespace NorriLia.WPF.Windows
 		            // An explicit level may only repeat a level up to the highest one already
 		            // booked. With nothing booked yet, it is refused. After a success the
 		            // selection goes back to automatic.
-		            if (!bookingsInTheSameHour.Any())
+		            if (!myBookingsInCourse.Any())
 		            {
 		                booking.Stop = true;
 		                return;
 		            }
 
-		            int m = bookingsInTheSameHour.Max(i => i.Level);
-		            if (level.Level <= m)
+		            int maxLevel = myBookingsInCourse.Max(i => i.Level);
+		            if (level.Level <= maxLevel)
 		            {
 		                booking.LevelNumber = level.Level;
 		                cbLevels.SelectedIndex = 0;
@@ -363,7 +361,7 @@ namespace NorriLia.WPF.Windows
 				}
                 else if (i.Content == "bad_code")
                 {
-                    ShowBadCreditMessage();   
+                    ShowBadCodeMessage();   
                 }
                 else if (i.Content == "freehour_allocated")
                 {
@@ -396,7 +394,7 @@ namespace NorriLia.WPF.Windows
                 }));
         }
 
-        private void ShowBadCreditMessage()
+        private void ShowBadCodeMessage()
         {
             Dispatcher.BeginInvoke(new Action(() =>
                 {

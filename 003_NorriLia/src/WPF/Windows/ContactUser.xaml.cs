@@ -59,7 +59,7 @@ namespace NorriLia.WPF.Windows
             };
             if (!messageSent)
             {
-                ApiCommunicator.SendRequest(req, (req2) =>
+                ApiCommunicator.SendRequest(req, (i) =>
                 {
                     messageSent = true;
                     // Without a refund only the message is sent, so its first success closes the

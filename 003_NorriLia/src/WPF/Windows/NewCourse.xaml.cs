@@ -141,9 +141,9 @@ namespace NorriLia.WPF.Windows
             else
             {
 
-                var request1 = new GetCategories();
+                var categoriesRequest = new GetCategories();
                 // populate fields with categories
-                ApiCommunicator.SendRequest<GetCategories>(request1, ((i) =>
+                ApiCommunicator.SendRequest<GetCategories>(categoriesRequest, ((i) =>
                 {
                     // The request callback may run off the UI thread, so the controls are only
                     // touched through the Dispatcher.
@@ -170,24 +170,24 @@ namespace NorriLia.WPF.Windows
                 }));
             }
 
-            var request2 = new GetLanguages();
+            var languagesRequest = new GetLanguages();
             // populate fields with languages
-            ApiCommunicator.SendRequest<GetLanguages>(request2, ((i) =>
+            ApiCommunicator.SendRequest<GetLanguages>(languagesRequest, ((i) =>
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    cbCountries.ItemsSource = i.Response;
+                    cbLanguages.ItemsSource = i.Response;
                     if (this.course != null)
                     {
                         // Runs when the languages response arrives, after the constructor has
                         // already filled in the other fields, so an edited course gets its
                         // language only later. If no Country has the course's LanguageId, nothing
                         // is selected and reading the Id on save throws.
-                        cbCountries.SelectedItem = cbCountries.Items.OfType<Country>().Where(y => y.Id == this.course.LanguageId).FirstOrDefault();
+                        cbLanguages.SelectedItem = cbLanguages.Items.OfType<Country>().Where(y => y.Id == this.course.LanguageId).FirstOrDefault();
                     }
                     else
                     {
-                        cbCountries.SelectedIndex = 0;
+                        cbLanguages.SelectedIndex = 0;
                     }
                 }));
             }));
@@ -242,7 +242,7 @@ namespace NorriLia.WPF.Windows
             course.MaxStudentsCount = this.MaxNumOfStudents;
             course.Name = this.txtName.Text;
             course.CategoryId = (this.cbCategories.SelectedItem as Category).Id;
-            course.LanguageId = (this.cbCountries.SelectedItem as Country).Id;
+            course.LanguageId = (this.cbLanguages.SelectedItem as Country).Id;
             course.HasTrialLevel = this.cbHasTrial.IsChecked.Value;
             course.Type = (this.cbType.SelectedItem as CourseType).Type;
             course.Description = this.txtDescription.Text;

@@ -24,10 +24,10 @@ namespace NorriLia.WPF.Windows {
          cbTimezones.ItemsSource = TimeZoneInfo.GetSystemTimeZones();
          // Index 0 is simply the first system time zone in the list, not the machine's local zone.
          cbTimezones.SelectedIndex = 0;
-         var l = new GetLanguages();
+         var languagesRequest = new GetLanguages();
          // Both lookups are asynchronous and their callbacks update controls through
          // Dispatcher.BeginInvoke, so the combo boxes stay empty until each response arrives.
-         ApiCommunicator.SendRequest<GetLanguages>(l, delegate(GetLanguages i) {
+         ApiCommunicator.SendRequest<GetLanguages>(languagesRequest, delegate(GetLanguages i) {
             Dispatcher.BeginInvoke(new Action(delegate() {
                cbLanguage1.ItemsSource = i.Response;
                cbLanguage1.SelectedIndex = 0;
@@ -45,8 +45,8 @@ namespace NorriLia.WPF.Windows {
                cbLanguage2.SelectedIndex = 0;
             }));
          });
-         var l2 = new GetCountries();
-         ApiCommunicator.SendRequest<GetCountries>(l2, delegate(GetCountries i) {
+         var countriesRequest = new GetCountries();
+         ApiCommunicator.SendRequest<GetCountries>(countriesRequest, delegate(GetCountries i) {
             Dispatcher.BeginInvoke(new Action(delegate() {
                cbCountry.ItemsSource = i.Response;
                cbCountry.SelectedIndex = 0;
