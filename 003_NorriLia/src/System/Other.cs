@@ -77,8 +77,7 @@ namespace System
                 }
                 else if (point[0] == 'B')
                 {
-                    var s2 = string.Concat(point.Skip(1));
-                    var newpoints = s2.Split('&');
+                    var newpoints = string.Concat(point.Skip(1)).Split('&');
                     geom.Figures[0].Segments.Add(
                         new BezierSegment
                         {

@@ -74,7 +74,7 @@ namespace NorriLia.App
             }
         }
 
-        static event SearchingForCourse searchingHasSeenMyCourse;
+        static event SearchingForCourse searchingForCourse;
         /// <summary>
         /// Хэндлер для события: поступил запрос, есть ли у вас нужный курс?
         /// </summary>
@@ -82,26 +82,26 @@ namespace NorriLia.App
         {
             add
             {
-                var handler = searchingHasSeenMyCourse;
+                var handler = searchingForCourse;
                 SearchingForCourse newhandler;
                 do
                 {
                     newhandler = handler;
                     SearchingForCourse changed = (SearchingForCourse)Delegate.Combine(newhandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref searchingHasSeenMyCourse, changed, newhandler);
+                    handler = System.Threading.Interlocked.CompareExchange(ref searchingForCourse, changed, newhandler);
                 }
                 while (handler != newhandler);
             }
 
             remove
             {
-                var handler = searchingHasSeenMyCourse;
+                var handler = searchingForCourse;
                 SearchingForCourse newhandler;
                 do
                 {
                     newhandler = handler;
                     SearchingForCourse changed = (SearchingForCourse)Delegate.Remove(newhandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref searchingHasSeenMyCourse, changed, newhandler);
+                    handler = System.Threading.Interlocked.CompareExchange(ref searchingForCourse, changed, newhandler);
                 }
                 while (handler != newhandler);
             }
@@ -109,9 +109,9 @@ namespace NorriLia.App
         }
         static void OnSearchingForCourse(HasAnybodySeenMyCourse msg)
         {
-            if (searchingHasSeenMyCourse != null)
+            if (searchingForCourse != null)
             {
-                searchingHasSeenMyCourse(msg);
+                searchingForCourse(msg);
             }
         }
 
